@@ -132,6 +132,10 @@ namespace picEditor
 
             fil = "";
 
+            // Done has put any flip into donebit and Cancel has dropped it, so PErotate must not
+            // apply it again.
+            scal = 0;
+
             if (sender == btndone)
             {
                 // A non-zero don marks unsaved edits, which makes the back button offer to save.
@@ -447,7 +451,7 @@ namespace picEditor
 
                     // Scale of -1 on x around half the width mirrors left to right while keeping
                     // the image inside the bitmap.
-                    bmpCanvas.Scale(-1, 1, rotatebit.Width / 2, 0);
+                    bmpCanvas.Scale(-1, 1, rotatebit.Width / 2f, 0);
 
                     bmpCanvas.DrawBitmap(rotatebit, new SKPoint(0, 0));
                 }
@@ -462,7 +466,7 @@ namespace picEditor
 
                     bmpCanvas.Clear();
 
-                    bmpCanvas.Scale(1, -1, 0, rotatebit.Height / 2);
+                    bmpCanvas.Scale(1, -1, 0, rotatebit.Height / 2f);
 
                     bmpCanvas.DrawBitmap(rotatebit, new SKPoint(0, 0));
                 }
@@ -500,19 +504,19 @@ namespace picEditor
 
                     // Moves the origin to the new centre, rotates, then shifts back by half the
                     // source size so the image turns about its own centre.
-                    skcanvas.Translate(newWidth / 2, newHeight / 2);
+                    skcanvas.Translate(newWidth / 2f, newHeight / 2f);
                     skcanvas.RotateDegrees((float)angle);
-                    skcanvas.Translate(-(originalWidth) / 2, -(originalHeight) / 2);
-                    // scal records the last flip so a rotation drawn from donebit reapplies it; 1
-                    // is horizontal, 2 is vertical.
+                    skcanvas.Translate(-(originalWidth) / 2f, -(originalHeight) / 2f);
+                    // scal records a flip not yet in donebit; 1 is horizontal, 2 is vertical. Done and
+                    // Cancel reset it, so a rotation never applies a flip twice.
                     if (scal == 1)
                     {
-                        skcanvas.Scale(-1, 1, donebit.Width / 2, 0);
+                        skcanvas.Scale(-1, 1, donebit.Width / 2f, 0);
                     }
 
                     if(scal == 2)
                     {
-                        skcanvas.Scale(1, -1, 0, donebit.Height / 2);
+                        skcanvas.Scale(1, -1, 0, donebit.Height / 2f);
                     }
 
                     skcanvas.DrawBitmap(donebit, new SKPoint(0, 0));
