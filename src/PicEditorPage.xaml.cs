@@ -410,9 +410,9 @@ namespace picEditor
             else if (sender == btnadjust)
             {
                 option = "Adjust";
-                // A fresh bitmap sized like rotatebit is created so PETransferPixels has a
-                // destination with matching dimensions.
-                adjutbit = new SKBitmap(rotatebit.Width, rotatebit.Height, false);
+                // A copy of rotatebit gives PETransferPixels a destination with matching
+                // dimensions, and keeps the picture as it was when Done follows no slide.
+                adjutbit = rotatebit.Copy();
 
                 SLSoption.IsVisible = false;
                 SLSAdjust.IsVisible = true;
