@@ -73,6 +73,8 @@ namespace picEditor.Phone
 
         IEnumerable<T> PEShown<T>() where T : VisualElement => PETree(Shown).OfType<T>().Where(PEVisible);
 
+        IEnumerable<VisualElement> PEButtons => PEShown<VisualElement>().Where(b => b is IButtonController);
+
         static string PEWord(VisualElement button) =>
             button is Button b ? b.Text : ((button as ImageButton)?.Source as FileImageSource)?.File?.Replace("@drawable/", "");
 
@@ -83,7 +85,7 @@ namespace picEditor.Phone
 
             if (words.Length == 2 && words[0] == "tap")
             {
-                var button = PEShown<VisualElement>().FirstOrDefault(b => b is IButtonController && (b.StyleId == name || PEWord(b) == name));
+                var button = PEButtons.FirstOrDefault(b => b.StyleId == name || PEWord(b) == name);
                 if (button == null)
                     output.WriteLine("no button " + name);
                 else
@@ -129,7 +131,7 @@ namespace picEditor.Phone
             // Lays the page out on the whole screen; Layout alone skips an unchanged size.
             Shown.Layout(new Rectangle(0, 0, 360, 640));
             Shown.ForceLayout();
-            output.WriteLine("[" + Shown.GetType().Name + "] " + string.Join(" ", PEShown<VisualElement>().Where(b => b is IButtonController).Select(PEWord)));
+            output.WriteLine("[" + Shown.GetType().Name + "] " + string.Join(" ", PEButtons.Select(PEWord)));
         }
 
         void OnAlert(Page page, AlertArguments alert)
