@@ -35,13 +35,10 @@ namespace Plugin.Media.Abstractions
     {
         readonly Func<Stream> streamGetter;
 
-        public MediaFile(string path, Func<Stream> streamGetter)
+        public MediaFile(Func<Stream> streamGetter)
         {
-            Path = path;
             this.streamGetter = streamGetter;
         }
-
-        public string Path { get; }
 
         // A new stream on the picture at each call.
         public Stream GetStream() => streamGetter();

@@ -18,10 +18,11 @@ namespace picEditor.Services
 
         public Task<bool> SavePhotoAsync(byte[] data, string folder, string filename)
         {
+            string album = PEAlbum(folder);
             try
             {
-                Directory.CreateDirectory(PEAlbum(folder));
-                File.WriteAllBytes(Path.Combine(PEAlbum(folder), filename), data);
+                Directory.CreateDirectory(album);
+                File.WriteAllBytes(Path.Combine(album, filename), data);
                 return Task.FromResult(true);
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)

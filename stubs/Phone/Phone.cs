@@ -174,7 +174,7 @@ namespace picEditor.Phone
                 using (SKData png = half.Encode(SKEncodedImageFormat.Png, 100))
                     data = png.ToArray();
             }
-            return Task.FromResult(new MediaFile(path, () => new MemoryStream(data)));
+            return Task.FromResult(new MediaFile(() => new MemoryStream(data)));
         }
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
@@ -182,7 +182,7 @@ namespace picEditor.Phone
             string path = PEChoose("camera");
             if (path != null && options.SaveToAlbum)
                 File.Copy(path, Path.Combine(Pictures, Path.GetFileName(path)), true);
-            return Task.FromResult(path == null ? null : new MediaFile(path, () => File.OpenRead(path)));
+            return Task.FromResult(path == null ? null : new MediaFile(() => File.OpenRead(path)));
         }
 
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
