@@ -49,9 +49,8 @@ namespace picEditor
             if (res == null)
                 return;
              stream = res.GetStream();
-            // GetStream is called a second time here, so the bitmap is decoded from a new stream
-            // and the stream kept in the field above is never read in this method.
-            bitmap = Services.PEBitmapExtensions.LoadBitmapResourcestrim(this.GetType(), res.GetStream());
+            // LoadBitmapResourcestrim disposes the stream once the bitmap is decoded from it.
+            bitmap = Services.PEBitmapExtensions.LoadBitmapResourcestrim(this.GetType(), stream);
            
             Navigation.PushAsync(new PicEditorPage(bitmap));
             
@@ -85,7 +84,7 @@ namespace picEditor
                 return;
             stream = res.GetStream();
            
-            bitmap = Services.PEBitmapExtensions.LoadBitmapResourcestrim(this.GetType(), res.GetStream());
+            bitmap = Services.PEBitmapExtensions.LoadBitmapResourcestrim(this.GetType(), stream);
 
             Navigation.PushAsync(new PicEditorPage(bitmap));
 

@@ -344,6 +344,7 @@ namespace picEditor
                 // pixels in place.
                 skcanvas.DrawBitmap(bnwbit, new SKPoint(0, 0), darkPaint);
             }
+            skcanvas.Dispose();
 
             skview.InvalidateSurface();
         }
@@ -568,15 +569,15 @@ namespace picEditor
         }
 
         /// <summary>
-        /// Returns false after starting the prompt, which is asynchronous, so the prompt runs on
-        /// its own without waiting.
+        /// With unsaved edits, returns true so the page stays while the prompt, which is
+        /// asynchronous, asks to save; otherwise returns false and the page closes.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
             base.OnBackButtonPressed();
             OnPEAlertYesNo();
 
-            return false;
+            return don > 0;
         }
 
         private async void OnPEAlertYesNo()
@@ -588,6 +589,10 @@ namespace picEditor
                 if (answer == true)
                 {
                     PEsave();
+                }
+                else
+                {
+                    await Navigation.PopAsync();
                 }
             }
         }

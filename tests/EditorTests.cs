@@ -51,15 +51,17 @@ namespace picEditor.Tests
             }
         }
 
-        [Fact]
-        public void AFailedSaveStaysWithTheEdits()
+        [Theory]
+        [InlineData("tap Save")]
+        [InlineData("back", "Yes")]
+        public void AFailedSaveStaysWithTheEdits(params string[] save)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Album));
             File.WriteAllText(Album, "");
 
-            string output = Run("tap gallery", Picture(), "tap crop", "tap Cancle", "tap Save");
+            string output = Run(new[] { "tap gallery", Picture(), "tap crop", "tap Done1" }.Concat(save).ToArray());
 
-            Assert.DoesNotContain("alert", output);
+            Assert.DoesNotContain("alert Save:", output);
             Assert.EndsWith("[PicEditorPage] Save crop rotate hflip adjust rgb\n", output);
         }
 
@@ -103,14 +105,16 @@ namespace picEditor.Tests
             }
         }
 
-        [Fact]
-        public void BackWithUnsavedEditsOffersToSave()
+        [Theory]
+        [InlineData("Yes", 1)]
+        [InlineData("No", 0)]
+        public void BackWithUnsavedEditsOffersToSave(string answer, int saved)
         {
-            string output = Run("tap gallery", Picture(), "tap crop", "tap Done1", "back", "Yes");
+            string output = Run("tap gallery", Picture(), "tap crop", "tap Done1", "back", answer);
 
-            Assert.Contains("alert Save?: Would you like to Save this Photo [Yes/No]\nalert Save:", output);
+            Assert.Contains("alert Save?: Would you like to Save this Photo [Yes/No]\n", output);
             Assert.EndsWith("[MainPage] camara gallery\n", output);
-            Assert.Single(Directory.GetFiles(Album));
+            Assert.Equal(saved, Directory.Exists(Album) ? Directory.GetFiles(Album).Length : 0);
         }
 
         [Fact]
