@@ -338,7 +338,7 @@ namespace picEditor
 
             using (var darkPaint = new SKPaint())
             {
-                darkPaint.ColorFilter = SKColorFilter.CreateColorMatrix(PEColornatrix.getmetrixcolor(filter));
+                darkPaint.ColorFilter = SKColorFilter.CreateColorMatrix(PEColorMatrix.GetColorMatrix(filter));
 
                 // Draws bnwbit onto itself through the colour matrix paint, which changes the
                 // pixels in place.

@@ -4,9 +4,9 @@ namespace picEditor.Services
     /// Colour matrices for SKColorFilter.CreateColorMatrix: four rows of five, one row each for red,
     /// green, blue and alpha; the fifth column is added, on a scale of 0 to 1.
     /// </summary>
-    public static class PEColornatrix
+    public static class PEColorMatrix
     {
-        public static float[] getmetrixcolor(string filter)
+        public static float[] GetColorMatrix(string filter)
         {
             switch (filter)
             {
