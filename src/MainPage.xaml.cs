@@ -49,8 +49,8 @@ namespace picEditor
             if (res == null)
                 return;
              stream = res.GetStream();
-            // LoadBitmapResourcestrim disposes the stream once the bitmap is decoded from it.
-            bitmap = Services.PEBitmapExtensions.LoadBitmapResourcestrim(this.GetType(), stream);
+            // LoadBitmapResourceStream disposes the stream once the bitmap is decoded from it.
+            bitmap = Services.PEBitmapExtensions.LoadBitmapResourceStream(this.GetType(), stream);
            
             Navigation.PushAsync(new PicEditorPage(bitmap));
             
@@ -84,7 +84,7 @@ namespace picEditor
                 return;
             stream = res.GetStream();
            
-            bitmap = Services.PEBitmapExtensions.LoadBitmapResourcestrim(this.GetType(), stream);
+            bitmap = Services.PEBitmapExtensions.LoadBitmapResourceStream(this.GetType(), stream);
 
             Navigation.PushAsync(new PicEditorPage(bitmap));
 

@@ -9,7 +9,7 @@ namespace picEditor.Services
         /// <summary>
         /// Decodes the picture read from stream, and disposes the stream.
         /// </summary>
-        public static SKBitmap LoadBitmapResourcestrim(Type type, Stream stream)
+        public static SKBitmap LoadBitmapResourceStream(Type type, Stream stream)
         {
             using (stream)
             {
