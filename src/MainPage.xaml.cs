@@ -37,12 +37,12 @@ namespace picEditor
                 return;
 
             }
-            var photo = new PickMediaOptions
+            var options = new PickMediaOptions
             {
                 PhotoSize = PhotoSize.Medium
             };
 
-            var res = await CrossMedia.Current.PickPhotoAsync(photo);
+            var res = await CrossMedia.Current.PickPhotoAsync(options);
 
             // A null result means the user left the picker without choosing a picture, so nothing
             // opens.
