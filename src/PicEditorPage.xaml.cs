@@ -16,15 +16,15 @@ namespace picEditor
     public partial class PicEditorPage : ContentPage
     {
 
-        SKBitmap orignalbit;
+        SKBitmap originalbit;
         SKBitmap rotatebit;
         SKBitmap cropbit;
-        SKBitmap adjutbit;
+        SKBitmap adjustbit;
         SKBitmap donebit;
         SKBitmap bnwbit;
 
         SKCanvasView skview;
-        PEPhotoCropperCanvasView photcroper;
+        PEPhotoCropperCanvasView photocropper;
         Grid grid;
         int scal;
         int don;
@@ -38,13 +38,13 @@ namespace picEditor
         {
             InitializeComponent();
 
-            orignalbit = new SKBitmap();
+            originalbit = new SKBitmap();
             donebit = new SKBitmap();
             rotatebit = new SKBitmap();
             cropbit = new SKBitmap();
-            adjutbit = new SKBitmap();
+            adjustbit = new SKBitmap();
 
-            stream.CopyTo(orignalbit);
+            stream.CopyTo(originalbit);
             stream.CopyTo(rotatebit);
             stream.CopyTo(cropbit);
             stream.CopyTo(donebit);
@@ -66,7 +66,7 @@ namespace picEditor
 
             canvas.Clear();
 
-            // Which bitmap is shown depends on mode: adjutbit while adjusting, bnwbit while a
+            // Which bitmap is shown depends on mode: adjustbit while adjusting, bnwbit while a
             // filter is previewed, otherwise rotatebit as the working image.
             if (ad == 0)
             {
@@ -81,7 +81,7 @@ namespace picEditor
             }
             else
             {
-                canvas.DrawBitmap(adjutbit, info.Rect, PEBitmapStretch.Uniform);
+                canvas.DrawBitmap(adjustbit, info.Rect, PEBitmapStretch.Uniform);
             }
         }
 
@@ -110,11 +110,11 @@ namespace picEditor
 
 
 
-            photcroper = new PEPhotoCropperCanvasView(rotatebit);
-            photcroper.BackgroundColor = Color.Black;
+            photocropper = new PEPhotoCropperCanvasView(rotatebit);
+            photocropper.BackgroundColor = Color.Black;
 
             sklimg.Children.Clear();
-            grid.Children.Add(photcroper);
+            grid.Children.Add(photocropper);
             sklimg.Children.Add(grid);
 
         }
@@ -144,7 +144,7 @@ namespace picEditor
                 {
                     // After a crop, rotatebit and donebit refer to the same bitmap object, so a
                     // later in-place change to one also shows in the other.
-                    rotatebit = photcroper.CroppedBitmap;
+                    rotatebit = photocropper.CroppedBitmap;
 
                     donebit = rotatebit;
                 }
@@ -159,8 +159,8 @@ namespace picEditor
                 else if (option == "Adjust")
                 {
 
-                    adjutbit.CopyTo(donebit);
-                    adjutbit.CopyTo(rotatebit);
+                    adjustbit.CopyTo(donebit);
+                    adjustbit.CopyTo(rotatebit);
 
                     SLSoption.IsVisible = false;
                     angle = 0;
@@ -217,22 +217,22 @@ namespace picEditor
 
 
         /// <summary>
-        /// Rewrites adjutbit from rotatebit pixel by pixel, assuming 4 bytes per pixel and no row
+        /// Rewrites adjustbit from rotatebit pixel by pixel, assuming 4 bytes per pixel and no row
         /// padding in both bitmaps; any other colour type leaves srcColor as default and writes
         /// nothing, so dstPixels stops advancing and later pixels shift.
         /// </summary>
         unsafe void PETransferPixels(float hueAdjust, float saturationAdjust, float luminosityAdjust)
         {
             byte* srcPixels = (byte*)rotatebit.GetPixels().ToPointer();
-            byte* dstPixels = (byte*)adjutbit.GetPixels().ToPointer();
+            byte* dstPixels = (byte*)adjustbit.GetPixels().ToPointer();
 
             int width = rotatebit.Width;
             int height = rotatebit.Height;
 
             SKColorType srcColorType = rotatebit.ColorType;
-            SKColorType dstColorType = adjutbit.ColorType;
+            SKColorType dstColorType = adjustbit.ColorType;
 
-            // Setting ad makes the paint handler draw adjutbit instead of rotatebit until Done or
+            // Setting ad makes the paint handler draw adjustbit instead of rotatebit until Done or
             // Cancel resets it.
             ad = 1;
 
@@ -413,7 +413,7 @@ namespace picEditor
                 option = "Adjust";
                 // A copy of rotatebit gives PETransferPixels a destination with matching
                 // dimensions, and keeps the picture as it was when Done follows no slide.
-                adjutbit = rotatebit.Copy();
+                adjustbit = rotatebit.Copy();
 
                 SLSoption.IsVisible = false;
                 SLSAdjust.IsVisible = true;
@@ -485,10 +485,10 @@ namespace picEditor
         /// </summary>
         private void PErotate(double angle)
         {
-            double radiance = (Math.PI * angle) / 180;
+            double radians = (Math.PI * angle) / 180;
            
-            float sin = (float)Math.Abs(Math.Sin(radiance));
-            float cos = (float)Math.Abs(Math.Cos(radiance));
+            float sin = (float)Math.Abs(Math.Sin(radians));
+            float cos = (float)Math.Abs(Math.Cos(radians));
 
             int originalWidth = donebit.Width;
             int originalHeight = donebit.Height;
