@@ -34,7 +34,7 @@ namespace picEditor
         string option = "";
         string fil = "";
 
-        public PicEditorPage(SKBitmap stream)
+        public PicEditorPage(SKBitmap bitmap)
         {
             InitializeComponent();
 
@@ -44,10 +44,10 @@ namespace picEditor
             cropbit = new SKBitmap();
             adjustbit = new SKBitmap();
 
-            stream.CopyTo(originalbit);
-            stream.CopyTo(rotatebit);
-            stream.CopyTo(cropbit);
-            stream.CopyTo(donebit);
+            bitmap.CopyTo(originalbit);
+            bitmap.CopyTo(rotatebit);
+            bitmap.CopyTo(cropbit);
+            bitmap.CopyTo(donebit);
 
 
             skview = new SKCanvasView();
