@@ -21,7 +21,7 @@ namespace picEditor
         SKBitmap cropbit;
         SKBitmap adjustbit;
         SKBitmap donebit;
-        SKBitmap bnwbit;
+        SKBitmap filterbit;
 
         SKCanvasView skview;
         PEPhotoCropperCanvasView photocropper;
@@ -66,13 +66,13 @@ namespace picEditor
 
             canvas.Clear();
 
-            // Which bitmap is shown depends on mode: adjustbit while adjusting, bnwbit while a
+            // Which bitmap is shown depends on mode: adjustbit while adjusting, filterbit while a
             // filter is previewed, otherwise rotatebit as the working image.
             if (ad == 0)
             {
                 if (fil == "filter")
                 {
-                    canvas.DrawBitmap(bnwbit, info.Rect, PEBitmapStretch.Uniform);
+                    canvas.DrawBitmap(filterbit, info.Rect, PEBitmapStretch.Uniform);
                 }
                 else
                 {
@@ -174,8 +174,8 @@ namespace picEditor
                     btnneg.IsVisible = false;
                     btnorg.IsVisible = false;
 
-                    bnwbit.CopyTo(donebit);
-                    bnwbit.CopyTo(rotatebit);
+                    filterbit.CopyTo(donebit);
+                    filterbit.CopyTo(rotatebit);
 
                 }
 
@@ -304,7 +304,7 @@ namespace picEditor
         {
             fil = "filter";
 
-            donebit.CopyTo(bnwbit);
+            donebit.CopyTo(filterbit);
 
             if (sender == btnorg)
             {
@@ -332,7 +332,7 @@ namespace picEditor
         public void ApplyPEFilter(string filter)
         {
 
-            SKCanvas skcanvas = new SKCanvas(bnwbit);
+            SKCanvas skcanvas = new SKCanvas(filterbit);
             var colorMatrix = new Android.Graphics.ColorMatrix();
             colorMatrix.SetSaturation(0);
 
@@ -340,9 +340,9 @@ namespace picEditor
             {
                 darkPaint.ColorFilter = SKColorFilter.CreateColorMatrix(PEColorMatrix.GetColorMatrix(filter));
 
-                // Draws bnwbit onto itself through the colour matrix paint, which changes the
+                // Draws filterbit onto itself through the colour matrix paint, which changes the
                 // pixels in place.
-                skcanvas.DrawBitmap(bnwbit, new SKPoint(0, 0), darkPaint);
+                skcanvas.DrawBitmap(filterbit, new SKPoint(0, 0), darkPaint);
             }
             skcanvas.Dispose();
 
@@ -394,7 +394,7 @@ namespace picEditor
             else if (sender == btnfilter)
             {
 
-                bnwbit = new SKBitmap();
+                filterbit = new SKBitmap();
                 option = "Filter";
 
                 SLSoption.IsVisible = true;
