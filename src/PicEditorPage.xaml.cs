@@ -333,8 +333,6 @@ namespace picEditor
         {
 
             SKCanvas skcanvas = new SKCanvas(filterbit);
-            var colorMatrix = new Android.Graphics.ColorMatrix();
-            colorMatrix.SetSaturation(0);
 
             using (var darkPaint = new SKPaint())
             {
